@@ -190,7 +190,7 @@ namespace E_CommerceLib.Controller
                     salePayment.CardOwnerName = saleModel.PaymentModel.CardOwnerName;
                     salePayment.CreditCardNo = MaskDigits(saleModel.PaymentModel.CreditCardNo, 4);
                     salePayment.Cvv = MaskDigits(saleModel.PaymentModel.Cvv, 0);
-                    salePayment.ExpireDate = MaskDigits(saleModel.PaymentModel.Cvv, 0);
+                    salePayment.ExpireDate = saleModel.PaymentModel.ExpireDate;
                     salePayment.Hostlogkey = saleModel.PaymentModel.HostLogKey;
                     salePayment.AuthCode = saleModel.PaymentModel.AuthCode;
                 }
@@ -541,7 +541,7 @@ namespace E_CommerceLib.Controller
         {
             E_Commerce_Data_Entities context = new E_Commerce_Data_Entities();
             Sale saleModel = MainSaleModel.GetSaleById(saleId, context);
-            saleModel.Amount = saleModel.SaleDetail.Any(sd => sd.IsValid == true) ? saleModel.SaleDetail.Where(sd => sd.IsValid == true).Sum(sd => sd.Price) : 0;
+            saleModel.Amount = saleModel.SaleDetail.Any(sd => sd.IsValid == true) ? saleModel.SaleDetail.Where(sd => sd.IsValid == true).Sum(sd => sd.Amount) : 0;
             context.SaveChanges();
         }
     }
