@@ -38,7 +38,6 @@ namespace E_Commerce.Data
 
 namespace E_CommerceLib
 {
-    using E_Commerce.Data;
     using Microsoft.EntityFrameworkCore;
 
     // ObjectSet.AddObject for the EF Core sets; in E_CommerceLib so that every caller, with or without "using E_Commerce.Data", sees it
