@@ -61,6 +61,10 @@ namespace E_CommerceLib.Tests
             Assert.False(UserController.LoginUser("ali@example.com", "Gizli2", false));
             Assert.False(UserController.LoginUser("eski@example.com", "Gizli1", false));
             Assert.Equal("", UserController.GetLoginUserName());
+
+            NewRequest();
+            Assert.True(Login("ALI@Example.com", "Gizli1"));
+            Assert.Equal("ali@example.com", UserController.GetUserInfo().Email);
         }
     }
 }

@@ -169,10 +169,10 @@ namespace E_CommerceLib.Tests
             db.SaveChanges();
 
             var result = new ProductDepartmentProvider().ProductSearchList(new ProductDepartmentProvider { SearchKeyWord = "Mavi", Page = 1, ListingType = ListingType.Price });
-            Assert.Equal(new[] { "Mavi Kazak" }, result.ProductDefinitionList.Select(p => p.Name));
+            Assert.Equal(new[] { "Bere", "Mavi Kazak" }, result.ProductDefinitionList.Select(p => p.Name));
 
             result = new ProductDepartmentProvider().ProductSearchList(new ProductDepartmentProvider { SearchKeyWord = "mavi", Page = 1, ListingType = ListingType.NameDesc });
-            Assert.Equal(new[] { "Bere" }, result.ProductDefinitionList.Select(p => p.Name));
+            Assert.Equal(new[] { "Mavi Kazak", "Bere" }, result.ProductDefinitionList.Select(p => p.Name));
 
             result = new ProductDepartmentProvider().ProductSearchList(new ProductDepartmentProvider { SearchKeyWord = "C-At", Page = 1, ListingType = ListingType.Name });
             Assert.Equal(new[] { "Atkı" }, result.ProductDefinitionList.Select(p => p.Name));

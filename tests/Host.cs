@@ -37,17 +37,20 @@ namespace E_CommerceLib.Tests
             builder.Database = "postgres";
             Execute(builder.ConnectionString, "DROP DATABASE IF EXISTS \"" + name + "\"");
             Execute(builder.ConnectionString, "CREATE DATABASE \"" + name + "\"");
-            Execute(test, File.ReadAllText(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "schema.sql")));
+            Execute(test, File.ReadAllText(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "schema.sql")), true);
             return test;
         }
 
-        private static void Execute(string connection, string sql)
+        private static void Execute(string connection, string sql, bool reloadTypes = false)
         {
             using (var conn = new NpgsqlConnection(connection))
             {
                 conn.Open();
                 using (var command = new NpgsqlCommand(sql, conn))
                     command.ExecuteNonQuery();
+                // schema.sql creates citext, which Npgsql's cached type list lacks
+                if (reloadTypes)
+                    conn.ReloadTypes();
             }
         }
 

@@ -1,4 +1,5 @@
 using System.Configuration;
+using System.Linq;
 using Microsoft.EntityFrameworkCore;
 
 namespace E_Commerce.Data
@@ -27,6 +28,13 @@ namespace E_Commerce.Data
         protected override void OnConfiguring(DbContextOptionsBuilder optionsBuilder)
         {
             optionsBuilder.UseNpgsql(ConfigurationManager.ConnectionStrings["E_Commerce_Data_Entities"].ConnectionString);
+        }
+
+        protected override void OnModelCreating(ModelBuilder modelBuilder)
+        {
+            foreach (var entityType in modelBuilder.Model.GetEntityTypes())
+                foreach (var property in entityType.GetProperties().Where(p => p.ClrType == typeof(string)))
+                    property.SetColumnType("citext");
         }
 
         public void DeleteObject(object entity)

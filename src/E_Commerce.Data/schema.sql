@@ -1,6 +1,8 @@
+CREATE EXTENSION IF NOT EXISTS citext;
+
 CREATE TABLE "Department" (
     "Id" serial PRIMARY KEY,
-    "Name" text,
+    "Name" citext,
     "ParentDepartmentId" integer,
     "OrderNumber" integer NOT NULL,
     "IsValid" boolean NOT NULL,
@@ -9,9 +11,9 @@ CREATE TABLE "Department" (
 
 CREATE TABLE "ProductDefinition" (
     "Id" serial PRIMARY KEY,
-    "Name" text,
-    "Code" text,
-    "Explanation" text,
+    "Name" citext,
+    "Code" citext,
+    "Explanation" citext,
     "Price" numeric(18,2) NOT NULL,
     "OldPrice" numeric(18,2),
     "Amount" integer NOT NULL,
@@ -22,7 +24,7 @@ CREATE TABLE "ProductDefinition" (
 CREATE TABLE "Product" (
     "Id" serial PRIMARY KEY,
     "ProductDefinitoinId" integer NOT NULL REFERENCES "ProductDefinition" ("Id"),
-    "Barcode" text,
+    "Barcode" citext,
     "Price" numeric(18,2) NOT NULL,
     "OldPrice" numeric(18,2),
     "Stock" integer NOT NULL,
@@ -38,33 +40,33 @@ CREATE TABLE "ProductDefinitionDepartment" (
 CREATE TABLE "ProductDefinitionImage" (
     "Id" serial PRIMARY KEY,
     "ProductDefinitionId" integer NOT NULL REFERENCES "ProductDefinition" ("Id"),
-    "Path" text,
+    "Path" citext,
     "OrderNumber" integer NOT NULL
 );
 
 CREATE TABLE "Contact" (
     "Id" serial PRIMARY KEY,
-    "Name" text,
-    "Surname" text,
-    "Email" text,
-    "Password" text,
-    "Sex" text,
-    "Phone" text,
-    "MobilePhone" text,
-    "BirthDate" text,
+    "Name" citext,
+    "Surname" citext,
+    "Email" citext,
+    "Password" citext,
+    "Sex" citext,
+    "Phone" citext,
+    "MobilePhone" citext,
+    "BirthDate" citext,
     "IsValid" boolean NOT NULL,
     "UniqueId" uuid NOT NULL
 );
 
 CREATE TABLE "City" (
     "Id" serial PRIMARY KEY,
-    "Name" text
+    "Name" citext
 );
 
 CREATE TABLE "Town" (
     "Id" serial PRIMARY KEY,
     "CityId" integer NOT NULL,
-    "Name" text
+    "Name" citext
 );
 
 CREATE TABLE "ContactAddress" (
@@ -73,28 +75,28 @@ CREATE TABLE "ContactAddress" (
     "CountryId" integer NOT NULL,
     "CityId" integer NOT NULL,
     "TownId" integer,
-    "Adress" text,
+    "Adress" citext,
     "IsValid" boolean NOT NULL
 );
 
 CREATE TABLE "SaleDelivery" (
     "Id" serial PRIMARY KEY,
-    "Name" text,
-    "Address" text,
+    "Name" citext,
+    "Address" citext,
     "CountryId" integer NOT NULL,
     "CityId" integer NOT NULL REFERENCES "City" ("Id"),
     "TownId" integer NOT NULL REFERENCES "Town" ("Id"),
-    "PostCode" text
+    "PostCode" citext
 );
 
 CREATE TABLE "SaleInvoiceAddress" (
     "Id" serial PRIMARY KEY,
-    "Name" text,
-    "Address" text,
+    "Name" citext,
+    "Address" citext,
     "CountryId" integer NOT NULL,
     "CityId" integer NOT NULL REFERENCES "City" ("Id"),
     "TownId" integer NOT NULL REFERENCES "Town" ("Id"),
-    "PostCode" text
+    "PostCode" citext
 );
 
 CREATE TABLE "Sale" (
@@ -102,7 +104,7 @@ CREATE TABLE "Sale" (
     "ContactId" integer NOT NULL REFERENCES "Contact" ("Id"),
     "BasketId" integer NOT NULL,
     "Amount" numeric(18,2) NOT NULL,
-    "PaymentType" text,
+    "PaymentType" citext,
     "SaleDeliveryId" integer NOT NULL REFERENCES "SaleDelivery" ("Id"),
     "SaleInvoiceId" integer NOT NULL REFERENCES "SaleInvoiceAddress" ("Id"),
     "CreatedDate" timestamp NOT NULL,
@@ -129,12 +131,12 @@ CREATE TABLE "SalePayment" (
     "Id" serial PRIMARY KEY,
     "SaleId" integer NOT NULL REFERENCES "Sale" ("Id"),
     "Amount" numeric(18,2) NOT NULL,
-    "CardOwnerName" text,
-    "CreditCardNo" text,
-    "Cvv" text,
-    "ExpireDate" text,
-    "Hostlogkey" text,
-    "AuthCode" text,
+    "CardOwnerName" citext,
+    "CreditCardNo" citext,
+    "Cvv" citext,
+    "ExpireDate" citext,
+    "Hostlogkey" citext,
+    "AuthCode" citext,
     "IsRefund" boolean NOT NULL
 );
 
@@ -142,7 +144,7 @@ CREATE TABLE "Basket" (
     "Id" serial PRIMARY KEY,
     "ContactId" integer,
     "Amount" numeric(18,2) NOT NULL,
-    "SessionGuid" text,
+    "SessionGuid" citext,
     "IsOrder" boolean NOT NULL,
     "IsValid" boolean NOT NULL
 );
@@ -157,15 +159,15 @@ CREATE TABLE "BasketDetail" (
 
 CREATE TABLE "Log_Exception" (
     "Id" serial PRIMARY KEY,
-    "Title" text,
-    "InnerException" text,
-    "Message" text,
-    "Source" text,
-    "StackTrace" text
+    "Title" citext,
+    "InnerException" citext,
+    "Message" citext,
+    "Source" citext,
+    "StackTrace" citext
 );
 
 CREATE TABLE "ContentType" (
     "Id" serial PRIMARY KEY,
-    "TypeCode" text,
-    "TypeName" text
+    "TypeCode" citext,
+    "TypeName" citext
 );
