@@ -1,4 +1,5 @@
 using System.Linq;
+using System.Web;
 using E_Commerce.Data;
 using E_CommerceLib.Controller;
 using E_CommerceLib.Model;
@@ -42,6 +43,7 @@ namespace E_CommerceLib.Tests
             Assert.Equal("60 valid:1x2", Rows());
             Assert.Equal(basket.getBasketId(), Repository.dbConnection.Basket.Single().Id);
             Assert.Equal(MainUserModel.GetContactIdByEmail("ali@example.com"), Repository.dbConnection.Basket.Single().ContactId);
+            Assert.Equal(HttpContext.Current.Session.SessionID, Repository.dbConnection.Basket.Single().SessionGuid);
             Assert.Equal(0, LogCount());
         }
 
@@ -98,6 +100,9 @@ namespace E_CommerceLib.Tests
 
             Assert.Empty(new BasketController().getBasketList());
             Assert.Equal(0, new BasketController().getBasketId());
+            // the session expired: the barcode is no longer in the basket
+            new BasketController().UpdateBasketItem("10", 1);
+            Assert.Empty(new BasketController().getBasketList());
         }
     }
 }

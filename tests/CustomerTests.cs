@@ -26,6 +26,7 @@ namespace E_CommerceLib.Tests
             Assert.Equal(new object[] { "Ali", "Kaya", "E", "0212", true }, new object[] { contact.Name, contact.Surname, contact.Sex, contact.Phone, contact.IsValid });
             Assert.Equal(new DateTime(1990, 5, 1).ToString(), contact.BirthDate);
             Assert.NotEqual(Guid.Empty, contact.UniqueId);
+            Assert.DoesNotContain("Gizli1", contact.Password);
             Assert.True(UserController.AvaliableEmail("ali@example.com "));
             Assert.False(UserController.AvaliableEmail("veli@example.com"));
             Assert.Equal(contact.Id, UserController.GetUserByUserName("ali@example.com").Id);
@@ -49,7 +50,7 @@ namespace E_CommerceLib.Tests
         }
 
         [Fact]
-        public void LoginUserIgnoresCaseAndSpacesButNotAWrongPasswordOrAnInvalidContact()
+        public void LoginUserIgnoresTheEmailsCaseAndSpacesButNotThePasswordsOrAnInvalidContact()
         {
             Register("ali@example.com");
             Register("eski@example.com");
@@ -57,14 +58,31 @@ namespace E_CommerceLib.Tests
             db.Contact.Single(c => c.Email == "eski@example.com").IsValid = false;
             db.SaveChanges();
 
-            Assert.True(UserController.LoginUser("  ALI@Example.com ", " gizli1", false));
+            Assert.False(UserController.LoginUser("ali@example.com", "gizli1", false));
+            Assert.False(UserController.LoginUser("ali@example.com", " Gizli1", false));
             Assert.False(UserController.LoginUser("ali@example.com", "Gizli2", false));
             Assert.False(UserController.LoginUser("eski@example.com", "Gizli1", false));
             Assert.Equal("", UserController.GetLoginUserName());
 
             NewRequest();
-            Assert.True(Login("ALI@Example.com", "Gizli1"));
+            Assert.True(Login("  ALI@Example.com ", "Gizli1"));
             Assert.Equal("ali@example.com", UserController.GetUserInfo().Email);
+        }
+
+        [Fact]
+        public void ACookieWhoseContactIsGoneGivesNoUserAndABasketWithoutContact()
+        {
+            Register("ali@example.com");
+            Login("ali@example.com", "Gizli1");
+            var db = Repository.dbConnection;
+            db.Contact.Single().Email = "yeni@example.com";
+            db.SaveChanges();
+
+            Assert.Equal(0, UserController.GetUserInfo().Id);
+            AddProduct("Çay", "10", 30m, 5, "0");
+            BasketTests.AddToBasket("10", 1);
+            Assert.Null(Repository.dbConnection.Basket.Single().ContactId);
+            Assert.Equal(0, LogCount());
         }
     }
 }

@@ -49,6 +49,8 @@ namespace E_CommerceLib.Tests
 
             Assert.Equal("Ana-->Alt-->Yaprak", CategoryController.GetDeparmentNameHierarchy(leaf, "Yaprak"));
             Assert.Equal("Ana", CategoryController.GetDeparmentNameHierarchy(main, "Ana"));
+            int old = CategoryController.AddDepartment(new DepartmentMenuItem { DepartmentName = "Eski", IsValid = false, ParentDepartmentId = sub });
+            Assert.Equal("Eski", CategoryController.GetDeparmentNameHierarchy(old, "Eski"));
         }
 
         [Fact]

@@ -1,5 +1,6 @@
 using System;
 using System.Linq;
+using System.Security.Cryptography;
 using System.Web;
 
 namespace E_CommerceLib.Controller
@@ -19,9 +20,9 @@ namespace E_CommerceLib.Controller
         {
             try
             {
-                if (E_Commerce.Data.Repository.dbConnection.Contact.Any(v => v.Email.ToLower().Trim() == email.ToLower().Trim() && v.Password.ToLower().Trim()== password.ToLower().Trim() && v.IsValid))
+                if (E_Commerce.Data.Repository.dbConnection.Contact.Where(v => v.Email.ToLower().Trim() == email.ToLower().Trim() && v.IsValid).AsEnumerable().Any(v => HashPassword(password, v.Password) == v.Password))
                 {
-                    System.Web.Security.FormsAuthentication.SetAuthCookie(email, rememberMe);
+                    System.Web.Security.FormsAuthentication.SetAuthCookie(email.Trim(), rememberMe);
                     return true;
                 }
                 else
@@ -51,7 +52,7 @@ namespace E_CommerceLib.Controller
                     Email = userModel.Email,
                     Name = userModel.Name,
                     Surname = userModel.Surname,
-                    Password = userModel.Password,
+                    Password = HashPassword(userModel.Password),
                     Sex = userModel.Sex.ToString(),
                     Phone = userModel.Phone,
                     MobilePhone = userModel.MobilePhone,
@@ -98,6 +99,7 @@ namespace E_CommerceLib.Controller
             if (IsLogin())
             {
                 var contactData = E_Commerce.Data.Repository.dbConnection.Contact.Where(c => c.Email == HttpContext.Current.User.Identity.Name).FirstOrDefault();
+                if (contactData == null) return contact;
                 contact.Id = contactData.Id;
                 contact.Name = contactData.Name;
                 contact.Surname = contactData.Surname;
@@ -124,6 +126,18 @@ namespace E_CommerceLib.Controller
         public static bool AvaliableEmail(string email)
         {
             return E_Commerce.Data.Repository.dbConnection.Contact.Any(v => v.Email == email.Trim());
+        }
+
+        /// <summary>
+        /// Parola rastgele tuz ile PBKDF2 özeti olarak "tuz:özet" biçiminde saklanıyor
+        /// </summary>
+        /// <param name="password">Parola</param>
+        /// <param name="stored">Karşılaştırılacak kayıtlı parola; tuzu buradan alınır, yoksa yeni tuz üretilir</param>
+        private static string HashPassword(string password, string stored = null)
+        {
+            using (var pbkdf2 = stored == null ? new Rfc2898DeriveBytes(password, 16, 10000, HashAlgorithmName.SHA256)
+                : new Rfc2898DeriveBytes(password, Convert.FromBase64String(stored.Split(':')[0]), 10000, HashAlgorithmName.SHA256))
+                return Convert.ToBase64String(pbkdf2.Salt) + ":" + Convert.ToBase64String(pbkdf2.GetBytes(32));
         }
 
     }

@@ -29,6 +29,7 @@ namespace E_CommerceLib.Controller
             while (true)
             {
                 var dep = CategoryController.GetDepartmetById(depId);
+                if (dep == null) break;
                 Department parentDep;
 
                 if (dep.ParentDepartmentId != null)

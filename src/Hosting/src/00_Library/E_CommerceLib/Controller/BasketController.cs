@@ -77,6 +77,7 @@ namespace E_CommerceLib.Controller
             {
                 MainBasketModel b = getBasketList()
                     .Where(v => v.Product.ProductBarcode == ProductBarcode).FirstOrDefault();
+                if (b == null) return;
                 b.Quantity = ProductQuantity;
                 b.Amount = b.Product.ProductPrice * ProductQuantity;
             }
@@ -94,7 +95,7 @@ namespace E_CommerceLib.Controller
                 Contact user  = new Contact();
 
                 if (HttpContext.Current.User.Identity.IsAuthenticated)
-                    user = UserController.GetUserByUserName(HttpContext.Current.User.Identity.Name);
+                    user = UserController.GetUserByUserName(HttpContext.Current.User.Identity.Name) ?? user;
 
                 if (getBasketList() != null && getBasketList().Count() > 0)
                 {
@@ -105,7 +106,7 @@ namespace E_CommerceLib.Controller
                         if (user.Id > 0) b.ContactId = user.Id;
 
                         b.Amount = BasketList.Sum(v => v.Amount);
-                        b.SessionGuid = HttpContext.Current.Session["BasketList"].GetType().GUID.ToString();
+                        b.SessionGuid = HttpContext.Current.Session.SessionID;
                         b.IsOrder = false;
                         b.IsValid = true;
 
