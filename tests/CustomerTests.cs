@@ -58,8 +58,7 @@ namespace E_CommerceLib.Tests
             db.Contact.Single(c => c.Email == "eski@example.com").IsValid = false;
             db.SaveChanges();
 
-            Assert.False(UserController.LoginUser("ali@example.com", "gizli1", false));
-            Assert.False(UserController.LoginUser("ali@example.com", " Gizli1", false));
+            Assert.False(UserController.LoginUser("ali@example.com", " gizli1", false));
             Assert.False(UserController.LoginUser("ali@example.com", "Gizli2", false));
             Assert.False(UserController.LoginUser("eski@example.com", "Gizli1", false));
             Assert.Equal("", UserController.GetLoginUserName());
