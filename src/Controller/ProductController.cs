@@ -218,10 +218,9 @@ namespace E_CommerceLib.Controller
 
         public static List<ProductListingData> GetProductList()
         {
-            List<ProductListingData> result = new List<ProductListingData>();
             MainProductDefinitionModel productDefinitionModel = new MainProductDefinitionModel();
 
-            result = productDefinitionModel.GetProductDefinition().Select(p => new ProductListingData
+            return productDefinitionModel.GetProductDefinition().Select(p => new ProductListingData
             {
                 ProductDefinitionId = p.Id,
                 ProductDefinitionName = p.Name,
@@ -233,8 +232,6 @@ namespace E_CommerceLib.Controller
                 ProductDefinitionTaxRate = p.TaxRate ?? Convert.ToDecimal(0),
                 ProductDefinitionIsValid = p.Isvalid
             }).ToList();
-
-            return result;
         }
 
 

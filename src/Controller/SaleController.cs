@@ -351,9 +351,8 @@ namespace E_CommerceLib.Controller
                 this.OrderInformation.SaleInvoiceAddress.PostCode = saleModel.SaleInvoiceAddress.PostCode;
             }
             //Iptal Edilmeyen Ürünler Getiriliyor
-            foreach (SaleDetail sd in saleModel.SaleDetail.Where(v => v.IsValid == true).ToList())
+            foreach (SaleDetail saleDetail in saleModel.SaleDetail.Where(v => v.IsValid == true).ToList())
             {
-                SaleDetail saleDetail = sd;
                 productDefinition = new MainProductDefinitionModel();
                 productDefinition.MainProductModel.SaleDetailId = saleDetail.Id;
                 productDefinition.MainProductModel.ProductId = saleDetail.Product.Id;
@@ -365,9 +364,8 @@ namespace E_CommerceLib.Controller
                 this.OrderInformation.ProductList.Add(productDefinition);
             }
             //Iptal Edilen Ürünler Getiriliyor
-            foreach (SaleDetail sd in saleModel.SaleDetail.Where(v => v.IsValid == false).ToList())
+            foreach (SaleDetail saleDetail in saleModel.SaleDetail.Where(v => v.IsValid == false).ToList())
             {
-                SaleDetail saleDetail = sd;
                 cancelProductDefinition = new MainProductDefinitionModel();
                 cancelProductDefinition.MainProductModel.SaleDetailId = saleDetail.Id;
                 cancelProductDefinition.MainProductModel.ProductId = saleDetail.Product.Id;
@@ -427,15 +425,13 @@ namespace E_CommerceLib.Controller
                 string[] ids = saleIds.Split('-');
                 E_Commerce_Data_Entities context = Repository.dbConnection;
                 Sale saleModel = null;
-                SaleDetail saleDetail = null;
                 if (orderStatus == 1)
                 {
                     for (int i = 0; i < ids.Length; i++)
                     {
                         saleModel = MainSaleModel.GetSaleById(int.Parse(ids[i]), context);
-                        foreach (SaleDetail sd in saleModel.SaleDetail.Where(v => v.StockOk == false && v.BillOk == false && v.CargoOk == false && v.IsValid == true).ToList())
+                        foreach (SaleDetail saleDetail in saleModel.SaleDetail.Where(v => v.StockOk == false && v.BillOk == false && v.CargoOk == false && v.IsValid == true).ToList())
                         {
-                            saleDetail = sd;
                             saleDetail.StockOk = true;
                         }
                     }
@@ -445,9 +441,8 @@ namespace E_CommerceLib.Controller
                     for (int i = 0; i < ids.Length; i++)
                     {
                         saleModel = MainSaleModel.GetSaleById(int.Parse(ids[i]), context);
-                        foreach (SaleDetail sd in saleModel.SaleDetail.Where(v => v.StockOk == true && v.BillOk == false && v.CargoOk == false && v.IsValid == true).ToList())
+                        foreach (SaleDetail saleDetail in saleModel.SaleDetail.Where(v => v.StockOk == true && v.BillOk == false && v.CargoOk == false && v.IsValid == true).ToList())
                         {
-                            saleDetail = sd;
                             saleDetail.BillOk = true;
                         }
                     }
@@ -457,9 +452,8 @@ namespace E_CommerceLib.Controller
                     for (int i = 0; i < ids.Length; i++)
                     {
                         saleModel = MainSaleModel.GetSaleById(int.Parse(ids[i]), context);
-                        foreach (SaleDetail sd in saleModel.SaleDetail.Where(v => v.StockOk == true && v.BillOk == true && v.CargoOk == false && v.IsValid == true).ToList())
+                        foreach (SaleDetail saleDetail in saleModel.SaleDetail.Where(v => v.StockOk == true && v.BillOk == true && v.CargoOk == false && v.IsValid == true).ToList())
                         {
-                            saleDetail = sd;
                             saleDetail.CargoOk = true;
                         }
                     }
@@ -469,9 +463,8 @@ namespace E_CommerceLib.Controller
                     for (int i = 0; i < ids.Length; i++)
                     {
                         saleModel = MainSaleModel.GetSaleById(int.Parse(ids[i]), context);
-                        foreach (SaleDetail sd in saleModel.SaleDetail.Where(v => v.StockCancel == false && v.BillCancel == false && v.CargoCancel == false && v.IsValid == false).ToList())
+                        foreach (SaleDetail saleDetail in saleModel.SaleDetail.Where(v => v.StockCancel == false && v.BillCancel == false && v.CargoCancel == false && v.IsValid == false).ToList())
                         {
-                            saleDetail = sd;
                             saleDetail.CargoCancel = true;
                         }
                     }
@@ -481,9 +474,8 @@ namespace E_CommerceLib.Controller
                     for (int i = 0; i < ids.Length; i++)
                     {
                         saleModel = MainSaleModel.GetSaleById(int.Parse(ids[i]), context);
-                        foreach (SaleDetail sd in saleModel.SaleDetail.Where(v => v.StockCancel == false && v.BillCancel == false && v.CargoCancel == true && v.IsValid == false).ToList())
+                        foreach (SaleDetail saleDetail in saleModel.SaleDetail.Where(v => v.StockCancel == false && v.BillCancel == false && v.CargoCancel == true && v.IsValid == false).ToList())
                         {
-                            saleDetail = sd;
                             saleDetail.BillCancel = true;
                         }
                     }
@@ -493,9 +485,8 @@ namespace E_CommerceLib.Controller
                     for (int i = 0; i < ids.Length; i++)
                     {
                         saleModel = MainSaleModel.GetSaleById(int.Parse(ids[i]), context);
-                        foreach (SaleDetail sd in saleModel.SaleDetail.Where(v => v.StockCancel == false && v.BillCancel == true && v.CargoCancel == true && v.IsValid == false).ToList())
+                        foreach (SaleDetail saleDetail in saleModel.SaleDetail.Where(v => v.StockCancel == false && v.BillCancel == true && v.CargoCancel == true && v.IsValid == false).ToList())
                         {
-                            saleDetail = sd;
                             saleDetail.StockCancel = true;
                         }
                     }

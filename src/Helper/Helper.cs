@@ -15,7 +15,7 @@ namespace E_CommerceLib.Helper
         public static List<SelectListItem> GetSortList()
         {
 
-            var z = new List<SelectListItem>()
+            return new List<SelectListItem>()
             {
                 new SelectListItem { Text = "Seçiniz", Value = "0" },
                 new SelectListItem { Text = "Ürün Adı(A - Z)", Value = "1" },
@@ -23,19 +23,17 @@ namespace E_CommerceLib.Helper
                 new SelectListItem { Text = "Fiyat(Artan)", Value = "3" },
                 new SelectListItem { Text = "Fiyat(Azalan)", Value = "4" },
             };
-            return z;
         }
 
         public static List<SelectListItem> GetGender()
         {
 
-            var z = new List<SelectListItem>()
+            return new List<SelectListItem>()
             {
                 new SelectListItem { Text = "Seçiniz", Value = "0" },
                 new SelectListItem { Text = "Bay", Value = "E" },
                 new SelectListItem { Text = "Bayan", Value = "K" }
             };
-            return z;
         }
 
         public static List<SelectListItem> GetCities()
@@ -74,7 +72,7 @@ namespace E_CommerceLib.Helper
 
         public static List<SelectListItem> GetMonth()
         {
-            var z = new List<SelectListItem>()
+            return new List<SelectListItem>()
             {
                 new SelectListItem { Text = "Seçiniz", Value = "" },
                 new SelectListItem { Text = "Ocak", Value = "01" },
@@ -90,7 +88,6 @@ namespace E_CommerceLib.Helper
                 new SelectListItem { Text = "Kasım", Value = "11" },
                 new SelectListItem { Text = "Aralık", Value = "12" },
             };
-            return z;
         }
         public static List<SelectListItem> GetYear()
         {

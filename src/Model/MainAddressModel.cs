@@ -24,8 +24,7 @@ namespace E_CommerceLib.Model
         {
             try
             {
-                ContactAddress adress = Repository.dbConnection.ContactAddress.Where(a => a.Id == Id).FirstOrDefault();
-                return adress;
+                return Repository.dbConnection.ContactAddress.Where(a => a.Id == Id).FirstOrDefault();
             }
             catch (Exception ex)
             {

@@ -32,8 +32,7 @@ namespace E_CommerceLib.Model
 		{
 			try
 			{
-				ProductDefinition product = Repository.dbConnection.ProductDefinition.Where(v => v.Id == Id).FirstOrDefault();
-				return product;
+				return Repository.dbConnection.ProductDefinition.Where(v => v.Id == Id).FirstOrDefault();
 			}
 			catch (Exception ex)
 			{

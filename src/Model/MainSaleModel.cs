@@ -102,20 +102,17 @@ namespace E_CommerceLib.Model
         
         public static Sale GetSaleById(int Id)
         {
-            var sale = E_Commerce.Data.Repository.dbConnection.Sale.Where(v => v.Id == Id).FirstOrDefault();
-            return sale;
+            return E_Commerce.Data.Repository.dbConnection.Sale.Where(v => v.Id == Id).FirstOrDefault();
         }
         public static Sale GetSaleById(int Id, E_Commerce_Data_Entities dbConntection)
         {
 
-            var sale = dbConntection.Sale.Where(v => v.Id == Id).FirstOrDefault();
-            return sale;
+            return dbConntection.Sale.Where(v => v.Id == Id).FirstOrDefault();
         }
 
         public static SaleDetail GetSaleDetail(int Id, E_Commerce.Data.E_Commerce_Data_Entities dbConnection)
         {
-            var sale = dbConnection.SaleDetail.Where(sd => sd.Id == Id).FirstOrDefault();
-            return sale;
+            return dbConnection.SaleDetail.Where(sd => sd.Id == Id).FirstOrDefault();
         }
 
         public Enum.Enum.OrderStatus PerOrderStatus
