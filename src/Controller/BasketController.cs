@@ -237,7 +237,7 @@ namespace E_CommerceLib.Controller
         /// </summary>
         public bool IsRecordBasketInDatabase(string guid)
         {
-            return Repository.dbConnection.Basket.Any(v => v.SessionGuid == guid); ;
+            return Repository.dbConnection.Basket.Any(v => v.SessionGuid == guid);
         }
 
         public bool IsRecordBasketInDatabase(int Id)

@@ -27,7 +27,7 @@ namespace E_CommerceLib.Controller
                 productModesl.ProductDefinitionImagePath = product.ValidProductMainPath;
                 productModesl.ProductDefinitionExplanation = product.Explanation;
                 productModesl.ProductDefinitionPrice = product.Price;
-                productModesl.ProductDefinitionExPrice = product.OldPrice ?? Convert.ToDecimal(0);
+                productModesl.ProductDefinitionExPrice = product.OldPrice ?? 0;
                 productModesl.ProductDefinitionStock = product.Amount;
 
                 if (MainProductModel.GetProductsByProductDefinitonId(product.Id).Count() > 1)
@@ -44,7 +44,7 @@ namespace E_CommerceLib.Controller
                     Product Product = MainProductModel.GetProductsByProductDefinitonId(product.Id).FirstOrDefault();
                     productModesl.MainProductModel.ProductId = Product.Id;
                     productModesl.MainProductModel.ProductPrice = Product.Price;
-                    productModesl.MainProductModel.ProductOldPrice = Product.OldPrice ?? Convert.ToDecimal(0);
+                    productModesl.MainProductModel.ProductOldPrice = Product.OldPrice ?? 0;
                     productModesl.MainProductModel.ProductBarcode = Product.Barcode;
                 }
             }
@@ -79,7 +79,7 @@ namespace E_CommerceLib.Controller
                     {
                         var dbConnection = Repository.dbConnection;
                         var productDepartment = new ProductDefinitionDepartment();
-                        productDepartment.DepartmentId = Convert.ToInt32(sDepartmentIds[index]);
+                        productDepartment.DepartmentId = depId;
                         productDepartment.ProductDefinitionId = productDefinitionId;
                         dbConnection.ProductDefinitionDepartment.AddObject(productDepartment);
                         dbConnection.SaveChanges();
@@ -227,9 +227,9 @@ namespace E_CommerceLib.Controller
                 ProductDefinitionCode = p.Code,
                 Barcode = p.Product.FirstOrDefault().Barcode,
                 ProductDefinitionPrice = p.Price,
-                ProductDefinitionExPrice = p.OldPrice ?? Convert.ToDecimal(0),
+                ProductDefinitionExPrice = p.OldPrice ?? 0,
                 ProductDefinitionStock = p.Amount,
-                ProductDefinitionTaxRate = p.TaxRate ?? Convert.ToDecimal(0),
+                ProductDefinitionTaxRate = p.TaxRate ?? 0,
                 ProductDefinitionIsValid = p.Isvalid
             }).ToList();
         }

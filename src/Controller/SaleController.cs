@@ -310,7 +310,7 @@ namespace E_CommerceLib.Controller
                                    PaymentAmount = (ng.SalePayment.Any() ? ng.SalePayment.Sum(sp => sp.Amount) : 0), 
                                    CreatedDate = ng.CreatedDate, 
                                    PaymentType = (ng.PaymentType == "H" ? "Havale" : "Kredi Kartı")
-                               }).ToList<OrderListingData>();
+                               }).ToList();
             }
             return returnValue;
         }
