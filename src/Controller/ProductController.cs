@@ -18,17 +18,17 @@ namespace E_CommerceLib.Controller
         public ProductController GetProductDefinition(int Id)
         {
             ProductDefinition product = GetProductDefinitionById(Id);
-            ProductController productModesl = new ProductController();
+            ProductController productModel = new ProductController();
             try
             {
-                productModesl.ProductDefinitionId = product.Id;
-                productModesl.ProductDefinitionName = product.Name;
-                productModesl.ProductDefinitionCode = product.Code;
-                productModesl.ProductDefinitionImagePath = product.ValidProductMainPath;
-                productModesl.ProductDefinitionExplanation = product.Explanation;
-                productModesl.ProductDefinitionPrice = product.Price;
-                productModesl.ProductDefinitionExPrice = product.OldPrice ?? 0;
-                productModesl.ProductDefinitionStock = product.Amount;
+                productModel.ProductDefinitionId = product.Id;
+                productModel.ProductDefinitionName = product.Name;
+                productModel.ProductDefinitionCode = product.Code;
+                productModel.ProductDefinitionImagePath = product.ValidProductMainPath;
+                productModel.ProductDefinitionExplanation = product.Explanation;
+                productModel.ProductDefinitionPrice = product.Price;
+                productModel.ProductDefinitionExPrice = product.OldPrice ?? 0;
+                productModel.ProductDefinitionStock = product.Amount;
 
                 if (MainProductModel.GetProductsByProductDefinitonId(product.Id).Count() > 1)
                 {
@@ -42,17 +42,17 @@ namespace E_CommerceLib.Controller
                 else
                 {
                     Product Product = MainProductModel.GetProductsByProductDefinitonId(product.Id).FirstOrDefault();
-                    productModesl.MainProductModel.ProductId = Product.Id;
-                    productModesl.MainProductModel.ProductPrice = Product.Price;
-                    productModesl.MainProductModel.ProductOldPrice = Product.OldPrice ?? 0;
-                    productModesl.MainProductModel.ProductBarcode = Product.Barcode;
+                    productModel.MainProductModel.ProductId = Product.Id;
+                    productModel.MainProductModel.ProductPrice = Product.Price;
+                    productModel.MainProductModel.ProductOldPrice = Product.OldPrice ?? 0;
+                    productModel.MainProductModel.ProductBarcode = Product.Barcode;
                 }
             }
             catch (Exception ez)
             {
                 ez.Log("GetProduct-ProductController");
             }
-            return productModesl;
+            return productModel;
         }
 
         public static void UpdateProductDepartment(string departmentIds, int productDefinitionId)
@@ -165,7 +165,7 @@ namespace E_CommerceLib.Controller
         public static void CreateRandomProduct()
         {
             List<Department> departments = Repository.dbConnection.Department.Where(d => d.IsValid).ToList();
-            foreach (Department Tdepartment in departments)
+            foreach (Department department in departments)
             {
                 Random rnd = new Random();
                 int count = rnd.Next(50, 100);
@@ -176,7 +176,7 @@ namespace E_CommerceLib.Controller
                     ProductDefinition product = new ProductDefinition();
                     product.OldPrice = rnd.Next(100, 200);
                     product.Price = product.OldPrice.Value + 10;
-                    product.Name = Tdepartment.Name + "-" + Extension.ToStringRandom("6");
+                    product.Name = department.Name + "-" + Extension.ToStringRandom("6");
                     product.Code = rnd.Next(1000000, 9999999).ToString();
                     product.Amount = 100;
                     product.TaxRate = 8;
@@ -195,7 +195,7 @@ namespace E_CommerceLib.Controller
 
                     dbConnection = new E_Commerce_Data_Entities();
                     ProductDefinitionDepartment productDepartment = new ProductDefinitionDepartment();
-                    productDepartment.DepartmentId = Tdepartment.Id;
+                    productDepartment.DepartmentId = department.Id;
                     productDepartment.ProductDefinitionId = product.Id;
                     dbConnection.ProductDefinitionDepartment.AddObject(productDepartment);
                     dbConnection.SaveChanges();

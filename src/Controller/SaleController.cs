@@ -160,8 +160,8 @@ namespace E_CommerceLib.Controller
                 context.SaveChanges();
 
                 var context2 = Repository.dbConnection;
-                var productDifinition = context2.ProductDefinition.Where(p => p.Id == product.ProductDefinitoinId).FirstOrDefault();
-                productDifinition.Amount = productDifinition.Amount - amount;
+                var productDefinition = context2.ProductDefinition.Where(p => p.Id == product.ProductDefinitoinId).FirstOrDefault();
+                productDefinition.Amount = productDefinition.Amount - amount;
                 context2.SaveChanges();
             }
             catch (Exception ex)

@@ -104,10 +104,10 @@ namespace E_CommerceLib.Model
         {
             return E_Commerce.Data.Repository.dbConnection.Sale.Where(v => v.Id == Id).FirstOrDefault();
         }
-        public static Sale GetSaleById(int Id, E_Commerce_Data_Entities dbConntection)
+        public static Sale GetSaleById(int Id, E_Commerce_Data_Entities dbConnection)
         {
 
-            return dbConntection.Sale.Where(v => v.Id == Id).FirstOrDefault();
+            return dbConnection.Sale.Where(v => v.Id == Id).FirstOrDefault();
         }
 
         public static SaleDetail GetSaleDetail(int Id, E_Commerce.Data.E_Commerce_Data_Entities dbConnection)
